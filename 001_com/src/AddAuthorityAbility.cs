@@ -21,6 +21,9 @@ public class AddAuthorityAbility : CardAbility {
         // effect adds.
         ctx.game.Tracker.TrackAuthFromBase(ctx.card, Value);
         ctx.game.Tracker.AuthorityGainedInThisTurn += Value;
+        foreach (var a in game.AuthGainedActions.ToArray()) {
+            a(Value);
+        }
     }
 
     public override string GetDescription() {

@@ -1049,9 +1049,8 @@ public class GameState : IGameState {
         for (int i = 0; i < qty; i++)
         {
             var m1 = m[0];
-            CreateCards(pl, pl.mMissions, 1, m1.name, CardLoc.Missions);
-            // Sets up the trigger on the definition's ability, not on the created card's ability.
-            m1.Abilities[0].luaTriggerInit(this, m1.Abilities[0]);
+            var mc = CreateCard(pl, -1, pl.mMissions, m1.name, CardLoc.Missions);
+            mc.Abilities[0].luaTriggerInit(this, mc.Abilities[0]);
 
             m.RemoveAt(0);
         }
