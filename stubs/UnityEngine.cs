@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public class Object
     {
-        public string name;
+        public string name { get; set; }
         internal bool mDestroyed;
 
         static bool Alive(Object o)
@@ -207,7 +207,7 @@ namespace UnityEngine
 
     public class TextAsset : Object
     {
-        public string text;
+        public string text { get; set; }
     }
 
     public class Sprite : Object
@@ -428,6 +428,14 @@ namespace UnityEngine
             var dir = Path.GetDirectoryName(full);
             var file = Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(full) + ".*").FirstOrDefault(f => !f.EndsWith(".png")) : null;
             return file == null ? null : new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) } as T;
+        }
+
+        /// <summary>The text assets of a folder (MoonSharp's script loader asks for them).</summary>
+        public static Object[] LoadAll(string path, Type type)
+        {
+            var dir = Path.Combine(AppContext.BaseDirectory, "Resources", path);
+            return !Directory.Exists(dir) ? new Object[0] : Directory.GetFiles(dir).Where(f => !f.EndsWith(".png"))
+                .Select(f => Load<TextAsset>(Path.Combine(path, Path.GetFileNameWithoutExtension(f)))).ToArray();
         }
     }
 }
