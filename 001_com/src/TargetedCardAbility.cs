@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -13,8 +12,7 @@ public class CardSelection
 }
 
 /// <summary>
-/// An ability whose input is a set of chosen cards. While there are fewer valid cards than it
-/// needs, all of them will do.
+/// An ability whose input is a set of chosen cards.
 /// </summary>
 public abstract class TargetedCardAbility : CardAbility
 {
@@ -22,15 +20,13 @@ public abstract class TargetedCardAbility : CardAbility
 
     protected abstract void ProcessTargets(GameContext ctx, List<GameCard> targets);
 
+    /// <summary>
+    /// Cards that are not valid targets are passed over, and no more than MaxCount are taken.
+    /// </summary>
     public override void Process(GameContext ctx, CardAbilityInput[] inputs)
     {
         var sel = GetSelection(ctx);
-        var targets = inputs.Select(i => i.Target).Distinct().ToList();
-        if (targets.Any(t => !sel.ValidTargets.Contains(t)) || targets.Count > sel.MaxCount
-            || targets.Count < Math.Min(sel.MinCount, sel.ValidTargets.Count))
-        {
-            throw new InvalidOperationException("Invalid targets for " + GetDescription());
-        }
+        var targets = inputs.Select(i => i.Target).Where(sel.ValidTargets.Contains).Distinct().Take(sel.MaxCount).ToList();
         ProcessTargets(ctx, targets);
     }
 
