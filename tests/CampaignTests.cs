@@ -22,7 +22,9 @@ public class CampaignTests
   </player>
   <player name='Foe' ai='Easy'><bases><card name='Blob Nest' qty='1'/></bases></player>
   <luaStartGame>game:AddTradeGainedHook(function(t) game.CurrentPlayer.combat = game.CurrentPlayer.combat + t end)
-    game:AddAllyAbilityHook(function(f) game.CurrentPlayer.name = f end)</luaStartGame>
+    game:AddAllyAbilityHook(function(f) game.CurrentPlayer.name = f end)
+    game:AddCombatGainedHook(function(c) game.StartChapter = 'combat' .. c end)
+    game:AddEndTurnHook(function() game.CurrentPlayer.avatar = 'ended' end)</luaStartGame>
   <luaStartTurn>game.CurrentPlayer.authority = game.CurrentPlayer.authority + 1</luaStartTurn>
   <luaPlayCard>if card.def.name == 'Viper' then game.CurrentPlayer.trade = 7 end</luaPlayCard>
   <luaIsPreventAllyAbility>return faction.mFaction == 'Blob'</luaIsPreventAllyAbility>
@@ -60,7 +62,6 @@ public class CampaignTests
         Assert.Equal(51, g.players[0].authority);
         Assert.Equal(Enumerable.Repeat("Cargo Skiff", 5), H.Names(g.CenterRowCardList));
         Assert.Equal(new[] { "Cargo Skiff", "Blob Nest" }, H.Names(g.mainDeck));
-        Assert.Equal("test", g.StartChapter);
     }
 
     [Fact]
@@ -84,7 +85,9 @@ public class CampaignTests
         g.centerRow[0] = nest;
         g.AcquireCard(nest);
         Assert.Same(nest, foe.deck.Last());
+        Assert.Equal("combat3", g.StartChapter);
         g.EndTurn();
+        Assert.Equal("ended", foe.avatar);
         Assert.Equal(41, hero.authority);
         hero.combat = 20;
         Assert.False(g.IsPlayerAttackable(foe));

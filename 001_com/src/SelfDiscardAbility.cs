@@ -14,7 +14,7 @@ public class SelfDiscardAbility : TargetedCardAbility
 
     public override CardSelection GetSelection(GameContext ctx)
     {
-        return new CardSelection { ValidTargets = new List<GameCard>(ctx.game.currentPlayer.hand), MinCount = Value, MaxCount = Value };
+        return FromHand(ctx, Value);
     }
 
     protected override void ProcessTargets(GameContext ctx, List<GameCard> targets)

@@ -18,6 +18,11 @@ public abstract class TargetedCardAbility : CardAbility
 {
     public abstract CardSelection GetSelection(GameContext ctx);
 
+    protected static CardSelection FromHand(GameContext ctx, int count)
+    {
+        return new CardSelection { ValidTargets = new List<GameCard>(ctx.game.currentPlayer.hand), MinCount = count, MaxCount = count };
+    }
+
     protected abstract void ProcessTargets(GameContext ctx, List<GameCard> targets);
 
     /// <summary>
