@@ -21,9 +21,7 @@ public class AddAuthorityAbility : CardAbility {
         // effect adds.
         ctx.game.Tracker.TrackAuthFromBase(ctx.card, Value);
         ctx.game.Tracker.AuthorityGainedInThisTurn += Value;
-        foreach (var a in game.AuthGainedActions.ToArray()) {
-            a(Value);
-        }
+        foreach (var a in game.AuthGainedActions.ToArray()) a(Value);
     }
 
     public override string GetDescription() {

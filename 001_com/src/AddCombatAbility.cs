@@ -16,9 +16,7 @@ public class AddCombatAbility : CardAbility {
                        game.CurrentPlayer.combat + Value,
                        ctx);
         game.Tracker.CombatGainedInThisTurn += Value;
-        foreach (var a in game.CombatGainedActions.ToArray()) {
-            a(Value);
-        }
+        foreach (var a in game.CombatGainedActions.ToArray()) a(Value);
     }
 
     public override string GetDescription() {

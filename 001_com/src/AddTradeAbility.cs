@@ -16,9 +16,7 @@ public class AddTradeAbility : CardAbility {
                       game.CurrentPlayer.trade + Value,
                       ctx);
         game.Tracker.TradeGainedInThisTurn += Value;
-        foreach (var a in game.TradeGainedActions.ToArray()) {
-            a(Value);
-        }
+        foreach (var a in game.TradeGainedActions.ToArray()) a(Value);
     }
 
     public override string GetDescription() {

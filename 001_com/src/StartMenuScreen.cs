@@ -6,8 +6,6 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class StartMenuScreen : MonoBehaviour
 {
-    public const string GameboardScene = "Gameboard";
-
     public void Start()
     {
     }
@@ -19,7 +17,7 @@ public class StartMenuScreen : MonoBehaviour
 
     public void LoadGameboard()
     {
-        LoadMenu(GameboardScene);
+        LoadMenu("Gameboard");
     }
 }
 
