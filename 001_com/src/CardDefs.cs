@@ -97,13 +97,9 @@ public class CardDefs
             {
                 continue;
             }
-            if (e.HasAttribute(f.Name))
+            if (e.HasAttribute(f.Name) || fx.IsRequired)
             {
-                f.SetValue(ab, Convert.ChangeType(e.GetAttribute(f.Name), f.FieldType));
-            }
-            else if (fx.IsRequired)
-            {
-                throw new Exception("Missing attribute " + f.Name + " on " + e.Name);
+                f.SetValue(ab, Convert.ChangeType(e.GetRequiredAttribute(f.Name), f.FieldType));
             }
         }
         if (e.HasAttribute("condition"))
