@@ -31,6 +31,7 @@ public class CampaignTests
   <luaBaseIsOutpost>return true</luaBaseIsOutpost>
   <luaAcquireDiscount>return 1.9</luaAcquireDiscount>
   <luaIsAcquireToTopDeck>return card.def.name == 'Blob Nest'</luaIsAcquireToTopDeck>
+  <luaIsAcquireToHand>return card.def.name == 'Explorer' and not game.Campaign.AcquireToHandUsedThisTurn</luaIsAcquireToHand>
 </level>";
 
     static GameState Start(string xml)
@@ -86,6 +87,11 @@ public class CampaignTests
         g.AcquireCard(nest);
         Assert.Same(nest, foe.deck.Last());
         Assert.Equal("combat3", g.StartChapter);
+        foe.trade = 9;
+        g.AcquireCard(g.ExplorerRow[0]);
+        g.AcquireCard(g.ExplorerRow[0]);
+        Assert.Single(foe.hand, c => c.def.name == "Explorer");
+        Assert.Equal("Explorer", foe.discard.Last().def.name);
         g.EndTurn();
         Assert.Equal("ended", foe.avatar);
         Assert.Equal(41, hero.authority);

@@ -9,6 +9,7 @@ public static class LuaScripting
         UserData.RegisterType<GameCard>();
         UserData.RegisterType<GameCardDef>();
         UserData.RegisterType<GameTracker>();
+        UserData.RegisterType<CampaignSetter>();
         UserData.RegisterType<StarRealmsFaction>();
         UserData.RegisterType<CardAbilityHolder>();
     }
