@@ -425,6 +425,10 @@ namespace UnityEngine
             {
                 return File.Exists(full + ".png") ? new Texture2D { name = Path.GetFileName(path) } as T : null;
             }
+            if (typeof(T) == typeof(AudioClip))
+            {
+                return File.Exists(full + ".wav") ? new AudioClip { name = Path.GetFileName(path) } as T : null;
+            }
             var dir = Path.GetDirectoryName(full);
             var file = Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(full) + ".*").FirstOrDefault(f => !f.EndsWith(".png")) : null;
             return file == null ? null : new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) } as T;

@@ -115,8 +115,6 @@ public class ScreenTests
     {
         PlayerPrefs.SetInt("campaign_scrollidx", 0);
         PlayerPrefs.SetInt("campaign_synced", 1);
-        var click = new AudioClip();
-        SoundEffectsController.Instance.clips[SoundEffectName.Click] = click;
         var s = ChapterScreen();
         Assert.Equal("Sync", s.syncButtonLabel.text);
         Assert.Equal(new[] { false, true, true, true }, s.rows.Select(r => r.lockIcon.activeSelf));
@@ -125,7 +123,8 @@ public class ScreenTests
         s.ScrollNext();
         s.ScrollNext();
         s.ScrollNext();
-        Assert.Same(click, SoundEffectsController.Instance.source.clip);
+        Assert.Equal("Click", SoundEffectsController.Instance.source.clip.name);
+        Assert.True(SoundEffectsController.Instance.source.isPlaying);
         Assert.False(s.nextBtn.activeSelf);
         Assert.True(s.prevBtn.activeSelf);
         Assert.False(s.rows[3].gameObject.activeSelf);
