@@ -418,19 +418,29 @@ namespace UnityEngine
     /// <summary>Reads from the Resources folder beside the program.</summary>
     public static class Resources
     {
+        static readonly Dictionary<Type, string> media = new Dictionary<Type, string> { { typeof(Texture2D), ".png" }, { typeof(AudioClip), ".wav" } };
+
+        static bool IsText(string file)
+        {
+            return !media.Values.Any(file.EndsWith);
+        }
+
         public static T Load<T>(string path) where T : Object
         {
             var full = Path.Combine(AppContext.BaseDirectory, "Resources", path);
-            if (typeof(T) == typeof(Texture2D))
+            string ext;
+            if (media.TryGetValue(typeof(T), out ext))
             {
-                return File.Exists(full + ".png") ? new Texture2D { name = Path.GetFileName(path) } as T : null;
-            }
-            if (typeof(T) == typeof(AudioClip))
-            {
-                return File.Exists(full + ".wav") ? new AudioClip { name = Path.GetFileName(path) } as T : null;
+                if (!File.Exists(full + ext))
+                {
+                    return null;
+                }
+                var asset = Activator.CreateInstance<T>();
+                asset.name = Path.GetFileName(path);
+                return asset;
             }
             var dir = Path.GetDirectoryName(full);
-            var file = Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(full) + ".*").FirstOrDefault(f => !f.EndsWith(".png")) : null;
+            var file = Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(full) + ".*").FirstOrDefault(IsText) : null;
             return file == null ? null : new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) } as T;
         }
 
@@ -438,7 +448,7 @@ namespace UnityEngine
         public static Object[] LoadAll(string path, Type type)
         {
             var dir = Path.Combine(AppContext.BaseDirectory, "Resources", path);
-            return !Directory.Exists(dir) ? new Object[0] : Directory.GetFiles(dir).Where(f => !f.EndsWith(".png"))
+            return !Directory.Exists(dir) ? new Object[0] : Directory.GetFiles(dir).Where(IsText)
                 .Select(f => Load<TextAsset>(Path.Combine(path, Path.GetFileNameWithoutExtension(f)))).ToArray();
         }
     }
