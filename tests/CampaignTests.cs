@@ -63,6 +63,10 @@ public class CampaignTests
         Assert.Equal(51, g.players[0].authority);
         Assert.Equal(Enumerable.Repeat("Cargo Skiff", 5), H.Names(g.CenterRowCardList));
         Assert.Equal(new[] { "Cargo Skiff", "Blob Nest" }, H.Names(g.mainDeck));
+        g.StartMissions(new SelectedExpansions());
+        Assert.Empty(g.players[0].mMissions);
+        g.StartMissions(new SelectedExpansions(new[] { "UnitedMissions" }));
+        Assert.Equal(new[] { 3, 3 }, g.players.Select(p => p.mMissions.Count));
     }
 
     [Fact]

@@ -114,6 +114,11 @@ public class TurnTests
         Assert.Equal(auth + 3, me.authority);
         Assert.DoesNotContain(evt, g.CenterRowCardList);
         Assert.Equal(deck - 3, g.mainDeck.Count);
+        var row2 = g.centerRow.ToArray();
+        g.mainDeck.Clear();
+        g.centerRow[2] = null;
+        g.RotateCenterRow(me);
+        Assert.Equal(new[] { row2[1], null, row2[3], row2[4], null }, g.centerRow);
     }
 
     [Fact]

@@ -1027,21 +1027,19 @@ public class GameState : IGameState {
         }
         cards.Shuffle(rand);
         mLogger.Log("Dealing " + cards.Count + " missions");
-        // If a level set missions up with no mission expansion selected, missionExpansionsUsed is
-        // empty, and the modulo by its zero Count throws if a deal is reached.
         for(int i=0;i<players.Count();i++) {
             var gm = new List<GameCardDef>();
             for(int j=0;j<MissionsDealtToEachPlayer;j++) {
-                // A player who already holds a full set gets no new missions. DealMissionsToPlayer
-                // is still called with the full quantity, however.
-                if(players[i].mMissions.Count == MissionsDealtToEachPlayer) {
+                // A player who already holds a full set gets no new missions, and with no mission
+                // expansion selected there are none to deal.
+                if(players[i].mMissions.Count == MissionsDealtToEachPlayer || missionExpansionsUsed.Count == 0) {
                     break;
                 }
                 var mn = cards.Where(d=>d.expansion == missionExpansionsUsed[j % missionExpansionsUsed.Count]).First();
                 cards.Remove(mn);
                 gm.Add(mn);
             }
-            DealMissionsToPlayer(gm, players[i], MissionsDealtToEachPlayer);
+            DealMissionsToPlayer(gm, players[i], gm.Count);
         }
     }
 
@@ -1153,8 +1151,8 @@ public class GameState : IGameState {
         {
 			if (centerRow[i] != null) {
 				movedCards.Add(centerRow[i]);
-				centerRow[i - 1] = centerRow[i];
 			}
+			centerRow[i - 1] = centerRow[i];
 		}
         centerRow[centerRow.Length-1] = null;
 

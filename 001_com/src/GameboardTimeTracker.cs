@@ -21,6 +21,11 @@ public class GameboardTimeTracker : MonoBehaviour
         mStartTime = Time.time;
     }
 
+    void OnEnable()
+    {
+        mStartTime = Time.time;
+    }
+
     public void SendTime()
     {
         float elapsed = Time.time - mStartTime;
