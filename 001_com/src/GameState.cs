@@ -1015,7 +1015,7 @@ public class GameState : IGameState {
         // Missions stay on if the level already gave some, even when no mission expansion is
         // selected.
         usingMissions = usingMissions || missionExpansionsUsed.Count > 0;
-        if (!usingMissions)
+        if (missionExpansionsUsed.Count == 0)
         {
             return;
         }
@@ -1030,9 +1030,8 @@ public class GameState : IGameState {
         for(int i=0;i<players.Count();i++) {
             var gm = new List<GameCardDef>();
             for(int j=0;j<MissionsDealtToEachPlayer;j++) {
-                // A player who already holds a full set gets no new missions, and with no mission
-                // expansion selected there are none to deal.
-                if(players[i].mMissions.Count == MissionsDealtToEachPlayer || missionExpansionsUsed.Count == 0) {
+                // A player who already holds a full set gets no new missions.
+                if(players[i].mMissions.Count == MissionsDealtToEachPlayer) {
                     break;
                 }
                 var mn = cards.Where(d=>d.expansion == missionExpansionsUsed[j % missionExpansionsUsed.Count]).First();
