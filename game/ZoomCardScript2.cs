@@ -63,11 +63,11 @@ public class ZoomCardScript2 : MonoBehaviour
             // cards use this object's rotation unchanged.
             thisRot = thisRot * Quaternion.Euler(baseRotation);
         }
-        var GameObject = Instantiate(cardPrefab, pos, thisRot );
+        var card = Instantiate(cardPrefab, pos, thisRot );
         Texture2D tex = BundleManager.Instance.LoadAsset<Texture2D>("hires", def.name);
-        GameObject.GetComponent<Renderer>().materials[0].mainTexture = tex;
-        GameObject.transform.parent = this.transform;
-        return GameObject;
+        card.GetComponent<Renderer>().materials[0].mainTexture = tex;
+        card.transform.parent = this.transform;
+        return card;
     }
 
     void UpdateScrollers()
