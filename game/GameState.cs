@@ -723,10 +723,10 @@ public class GameState : IGameState {
         rand = new QualeniaRandom(seed);
         mGameMode = GameMode.SinglePlayer;
         mCampaignSetting = null;
-        var sett = GetXmlAttr(doc.SelectSingleNode("level"), "setting", null);
-        if (sett != null)
+        var setting = GetXmlAttr(doc.SelectSingleNode("level"), "setting", null);
+        if (setting != null)
         {
-            mCampaignSetting = ObjectExtensions.CreateFromString<CampaignSetter>(sett);
+            mCampaignSetting = ObjectExtensions.CreateFromString<CampaignSetter>(setting);
         }
         else
         {
@@ -738,36 +738,36 @@ public class GameState : IGameState {
         // flagged expansions. Otherwise the deck is exactly the listed cards.
         if (tradeDeck == null || GetXmlAttr(tradeDeck, "maindeck", "false").Equals("true"))
         {
-            var sexps = new SelectedExpansions();
+            var expansions = new SelectedExpansions();
             if (tradeDeck != null && GetXmlAttr(tradeDeck, "promos1", "false").Equals("true")) {
-                sexps.GambitsShipsOnly = true;
+                expansions.GambitsShipsOnly = true;
             }
             if (tradeDeck != null && GetXmlAttr(tradeDeck, "promos2", "false").Equals("true")) {
-                sexps.CrisisBasesAndShips  = true;
+                expansions.CrisisBasesAndShips  = true;
             }
             if (tradeDeck != null && GetXmlAttr(tradeDeck, "events", "false").Equals("true")) {
-                sexps.CrisisEvents = true;
+                expansions.CrisisEvents = true;
             }
             if (tradeDeck != null && GetXmlAttr(tradeDeck, "fleets", "false").Equals("true")) {
-                sexps.CrisisFleets = true;
+                expansions.CrisisFleets = true;
             }
              if (tradeDeck != null && GetXmlAttr(tradeDeck, "heroes", "false").Equals("true")) {
-                sexps.CrisisHeroes = true;
+                expansions.CrisisHeroes = true;
             }
             if (tradeDeck != null && GetXmlAttr(tradeDeck, "colonywars", "false").Equals("true")) {
-                sexps.ColonyWars = true;
+                expansions.ColonyWars = true;
             }
             if (tradeDeck != null && GetXmlAttr(tradeDeck, "cosmic", "false").Equals("true")) {
-                sexps.CosmicShipsOnly = true;
+                expansions.CosmicShipsOnly = true;
             }
             if (tradeDeck != null && GetXmlAttr(tradeDeck, "unitedassault", "false").Equals("true")) {
-                sexps.UnitedAssault = true;
+                expansions.UnitedAssault = true;
             }
             if (tradeDeck != null && GetXmlAttr(tradeDeck, "unitedcommand", "false").Equals("true")) {
-                sexps.UnitedCommand = true;
+                expansions.UnitedCommand = true;
             }
             if (tradeDeck != null && GetXmlAttr(tradeDeck, "unitedheroes", "false").Equals("true")) {
-                sexps.UnitedHeroes = true;
+                expansions.UnitedHeroes = true;
             }
 
             var deckExFacts = new StarRealmsFaction[0];
@@ -783,7 +783,7 @@ public class GameState : IGameState {
                 }
             }
 
-            mCampaignSetting.CreateTradeDeck(this, mainDeck, sexps, deckExFacts);
+            mCampaignSetting.CreateTradeDeck(this, mainDeck, expansions, deckExFacts);
         }
         else
         {
@@ -1293,9 +1293,9 @@ public class GameState : IGameState {
                 break;
             }
             // The end of the deck list is the top of the deck.
-            var insz = pl.deck.Count - 1;
-            var gc = pl.deck[insz];
-            pl.deck.RemoveAt(insz);
+            var top = pl.deck.Count - 1;
+            var gc = pl.deck[top];
+            pl.deck.RemoveAt(top);
             gc.loc = CardLoc.Hand;
             pl.hand.Add(gc);
 			movedCards.Add(gc);
@@ -1338,9 +1338,9 @@ public class GameState : IGameState {
         {
             return;
         }
-        var insz = pl.deck.Count - 1;
-        var gc = pl.deck[insz];
-        pl.deck.RemoveAt(insz);
+        var top = pl.deck.Count - 1;
+        var gc = pl.deck[top];
+        pl.deck.RemoveAt(top);
         gc.loc = CardLoc.Hand;
         pl.hand.Add(gc);
         NotifyCardMoved(gc, CardMovedReason.Draw, CardLoc.Deck, 0, null);
@@ -1481,26 +1481,26 @@ public class GameState : IGameState {
     /// </summary>
     public bool IsPlayerAttackable(GamePlayer pl)
     {
-        bool exisitingCardAttacked;
-        var attackables = AttackCardLogic.GetAttackables(this, NextPlayer, currentPlayer.combat, out exisitingCardAttacked);
-        return exisitingCardAttacked;
+        bool playerAttackable;
+        var attackables = AttackCardLogic.GetAttackables(this, NextPlayer, currentPlayer.combat, out playerAttackable);
+        return playerAttackable;
     }
 
     public List<GameCard> GetAttackableCards(GamePlayer pl, int combat)
     {
-        bool exisitingCardAttacked;
-        var attackables = AttackCardLogic.GetAttackables(this, pl, combat, out exisitingCardAttacked);
+        bool playerAttackable;
+        var attackables = AttackCardLogic.GetAttackables(this, pl, combat, out playerAttackable);
         return attackables.ToList();
     }
 
     public void AttackCard(GameCard gc)
     {
-        bool exisitingCardAttacked;
-        var attackables = AttackCardLogic.GetAttackables(this, NextPlayer, currentPlayer.combat, out exisitingCardAttacked);
+        bool playerAttackable;
+        var attackables = AttackCardLogic.GetAttackables(this, NextPlayer, currentPlayer.combat, out playerAttackable);
 
         // A null target means attacking the player directly. That is only allowed when the attack
         // logic says so; a card target must be in the attackable list.
-        if ((gc == null && !exisitingCardAttacked) || (gc != null && !attackables.Contains(gc)))
+        if ((gc == null && !playerAttackable) || (gc != null && !attackables.Contains(gc)))
         {
             throw new InvalidOperationException("Invalid attack target");
         }
@@ -1588,8 +1588,8 @@ public class GameState : IGameState {
     }
     public int GetPlayedFactionCountThisTurn(StarRealmsFaction f)
     {
-        int fdummy;
-        var ret = factionsPlayedThisTurnCount.TryGetValue(f, out fdummy) ? fdummy : 0;
+        int count;
+        var ret = factionsPlayedThisTurnCount.TryGetValue(f, out count) ? count : 0;
         mLogger.Log("GetPlayedFactionCountThisTurn() {0}={1}", f, ret);
         return ret;
     }
@@ -1922,7 +1922,7 @@ public class GameState : IGameState {
             ReplaceCard(c, CardDefs.Instance.GetDef(h.replace));
         }
 
-        // Notif all missions that ability has been used
+        // Notify all missions that ability has been used
         for (int i = 0; i < CurrentPlayer.mMissions.Count; i++) {
             var mission = CurrentPlayer.mMissions[i];
             foreach(var mh in mission.Abilities) {
@@ -1970,18 +1970,18 @@ public class GameState : IGameState {
     {
         var cards = currentPlayer.played.Concat(currentPlayer.mPermanents).ToList();
         var triggers = AllyLogic.FindAllyTriggers(cards, GlobalAlly, this).ToList();
-        foreach(var vv in triggers.SelectMany(g => g)) {
-            vv.TriggerAlly();
+        foreach(var holder in triggers.SelectMany(g => g)) {
+            holder.TriggerAlly();
             Tracker.AllyAbilitiesInThisTurn++;
             foreach (var allyAction in AllyActions) {
-                for (int k = 0; k < vv.allies.Length; k++) {
-                    allyAction(vv.allies[k]);
+                for (int k = 0; k < holder.allies.Length; k++) {
+                    allyAction(holder.allies[k]);
                 }
             }
             for (int i = 0; i < CurrentPlayer.mMissions.Count; i++) {
                 var mission = CurrentPlayer.mMissions[i];
                 foreach(var mh in mission.Abilities) {
-                    mh.CheckLuaUseAbility(this, vv);
+                    mh.CheckLuaUseAbility(this, holder);
                 }
             }
         }
@@ -2119,8 +2119,8 @@ public class GameState : IGameState {
     public void AutoResolveTargetedEffect()
     {
         TopEffectSafe.MatchAction(eff => { 
-                            var abc = eff.Effect as TargetedCardAbility;
-                            if (abc == null)
+                            var targeted = eff.Effect as TargetedCardAbility;
+                            if (targeted == null)
                             {
                                 if (eff.Effect is ChoiceAbility) {
                                     // A choice left without an answer resolves to its first
@@ -2131,12 +2131,12 @@ public class GameState : IGameState {
                                     throw new InvalidOperationException("Unexpected complex effect");
                                 }
                             }
-                            var sel = abc.GetSelection(new GameContext(this, eff.Source));
+                            var sel = targeted.GetSelection(new GameContext(this, eff.Source));
                             // Picks the fewest targets allowed, lowest card ids first. For
                             // example, needing 2 from ids {9, 4, 7} picks 4 and 7.
-                            int i = Math.Min(sel.ValidTargets.Count, sel.MinCount);
-                            var list1 = sel.ValidTargets.OrderBy(t => t.CardId).Take(i).Select(c => new CardAbilityInput(c));
-                            var input = CardAbilityInputMap.Empty.AddInput(abc, list1.ToArray());
+                            int count = Math.Min(sel.ValidTargets.Count, sel.MinCount);
+                            var targets = sel.ValidTargets.OrderBy(t => t.CardId).Take(count).Select(c => new CardAbilityInput(c));
+                            var input = CardAbilityInputMap.Empty.AddInput(targeted, targets.ToArray());
                             ResolveEffect(input);
         });
     }
