@@ -454,8 +454,7 @@ public class GameState : IGameState {
 
 	public string LogCardString(GameCardDef def)
 	{
-        var color = "white";
-		return string.Format("<color={0}>{1}</color>",color,def.name);
+		return string.Format("<color=white>{0}</color>",def.name);
 	}
 
     public void ReturnToHand(GameCard gc)
@@ -1002,8 +1001,7 @@ public class GameState : IGameState {
     {
         for (int i = 0; i < qty; i++)
         {
-            var g1 = g[0];
-            CreateCards(pl, pl.mPermanents, 1, g1.name, CardLoc.Base);
+            CreateCards(pl, pl.mPermanents, 1, g[0].name, CardLoc.Base);
             g.RemoveAt(0);
         }
     }
@@ -1045,8 +1043,7 @@ public class GameState : IGameState {
     void DealMissionsToPlayer(List<GameCardDef> m, GamePlayer pl, int qty) {
         for (int i = 0; i < qty; i++)
         {
-            var m1 = m[0];
-            var mc = CreateCard(pl, -1, pl.mMissions, m1.name, CardLoc.Missions);
+            var mc = CreateCard(pl, -1, pl.mMissions, m[0].name, CardLoc.Missions);
             mc.Abilities[0].luaTriggerInit(this, mc.Abilities[0]);
 
             m.RemoveAt(0);
@@ -1482,7 +1479,7 @@ public class GameState : IGameState {
     public bool IsPlayerAttackable(GamePlayer pl)
     {
         bool playerAttackable;
-        var attackables = AttackCardLogic.GetAttackables(this, NextPlayer, currentPlayer.combat, out playerAttackable);
+        AttackCardLogic.GetAttackables(this, NextPlayer, currentPlayer.combat, out playerAttackable);
         return playerAttackable;
     }
 
