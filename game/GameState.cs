@@ -851,75 +851,75 @@ public class GameState : IGameState {
 
         // All the level's hooks share one Lua script. Card hooks set the global "card" before
         // running, so each call replaces the value left by the previous one.
-        var l = LuaScripting.CreateScript();
-        l.Globals["game"] = this;
+        var script = LuaScripting.CreateScript();
+        script.Globals["game"] = this;
         GetElementText(doc, "luaStartGame").MatchAction(s => {
             mCampaignSetting.StartGameAction = (gs) => {
-                l.DoString(s);
+                script.DoString(s);
             };
         });
         GetElementText(doc, "luaStartTurn").MatchAction(s => {
             mCampaignSetting.StartTurnAction = (gs) => {
-                l.DoString(s);
+                script.DoString(s);
             };
         });
         GetElementText(doc, "luaCardStartTurn").MatchAction(s => {
             mCampaignSetting.StartTurnCardAction = (gc) => {
-                l.Globals["card"] = gc;
-                l.DoString(s);
+                script.Globals["card"] = gc;
+                script.DoString(s);
             };
         });
         GetElementText(doc, "luaEndTurn").MatchAction(s => {
             mCampaignSetting.EndTurnAction = (gs) => {
-                l.DoString(s);
+                script.DoString(s);
             };
         });
         GetElementText(doc, "luaPlayCard").MatchAction(s => {
             mCampaignSetting.PostPlayCardAction = (gc) => {
-                l.Globals["card"] = gc;
-                l.DoString(s);
+                script.Globals["card"] = gc;
+                script.DoString(s);
             };
         });
         GetElementText(doc, "luaScrapCard").MatchAction(s => {
             mCampaignSetting.PostScrapCardAction = (gc) => {
-                l.Globals["card"] = gc;
-                l.DoString(s);
+                script.Globals["card"] = gc;
+                script.DoString(s);
             };
         });
         GetElementText(doc, "luaDestroyBase").MatchAction(s => {
             mCampaignSetting.PostDestroyBaseAction = (gc) => {
-                l.Globals["card"] = gc;
-                l.DoString(s);
+                script.Globals["card"] = gc;
+                script.DoString(s);
             };
         });
         GetElementText(doc, "luaSelfScrapCard").MatchAction(s => {
             mCampaignSetting.PostSelfScrapCardAction = (gc) => {
-                l.Globals["card"] = gc;
-                l.DoString(s);
+                script.Globals["card"] = gc;
+                script.DoString(s);
             };
         });
         GetElementText(doc, "luaScrapCardOverride").MatchAction(s => {
             mCampaignSetting.ScrapCardOverrideAction = (gs,gc) => {
-                l.Globals["card"] = gc;
-                l.DoString(s);
+                script.Globals["card"] = gc;
+                script.DoString(s);
             };
         });
         GetElementText(doc, "luaPostAcquire").MatchAction(s => {
             mCampaignSetting.PostAcquireCardAction = (gc) => {
-                l.Globals["card"] = gc;
-                l.DoString(s);
+                script.Globals["card"] = gc;
+                script.DoString(s);
             };
         });
         GetElementText(doc, "luaIsAcquireToTopDeck").MatchAction(s => {
             mCampaignSetting.IsAcquireToTopDeck = (gc) => {
-                l.Globals["card"] = gc;
-                return l.DoString(s).Boolean;
+                script.Globals["card"] = gc;
+                return script.DoString(s).Boolean;
             };
         });
         GetElementText(doc, "luaIsAcquireToHand").MatchAction(s => {
             mCampaignSetting.IsAcquireToHand = (gc) => {
-                l.Globals["card"] = gc;
-                var ret = l.DoString(s).Boolean;
+                script.Globals["card"] = gc;
+                var ret = script.DoString(s).Boolean;
                 // Only when this hook actually changes the destination, and not through the ally
                 // rule, is the once-per-turn flag set in the campaign setting.
                 if (ret && !IsAcquireToHandAlly(gc)) {
@@ -930,26 +930,26 @@ public class GameState : IGameState {
         });
         GetElementText(doc, "luaIsPreventAllyAbility").MatchAction(s => {
             mCampaignSetting.IsPreventAllyAbility = (f) => {
-                l.Globals["faction"] = f;
-                return l.DoString(s).Boolean;
+                script.Globals["faction"] = f;
+                return script.DoString(s).Boolean;
             };
         });
         GetElementText(doc, "luaIsPlayerAttackable").MatchAction(s => {
             mCampaignSetting.IsPlayerAttackable = () => {
-                return l.DoString(s).Boolean;
+                return script.DoString(s).Boolean;
             };
         });
         GetElementText(doc, "luaBaseIsOutpost").MatchAction(s => {
             mCampaignSetting.BaseIsOutpost = gc => {
-                l.Globals["card"] = gc;
-                return l.DoString(s).Boolean;
+                script.Globals["card"] = gc;
+                return script.DoString(s).Boolean;
             };
         });
         GetElementText(doc, "luaAcquireDiscount").MatchAction(s => {
             mCampaignSetting.AcquireDiscount = gc => {
-                l.Globals["card"] = gc;
+                script.Globals["card"] = gc;
                 // The Lua result is cast to a number and truncated toward zero, so 1.9 becomes 1.
-                return (int)l.DoString(s).CastToNumber().Value;
+                return (int)script.DoString(s).CastToNumber().Value;
             };
         });
         mCampaignSetting.OnGameCreated(this);
